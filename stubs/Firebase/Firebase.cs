@@ -1,0 +1,13 @@
+// Stand-in for the Firebase SDK: the dependency check finishes at once as Available.
+using System.Threading.Tasks;
+
+namespace Firebase
+{
+    public enum DependencyStatus { Available, UnavailableOther }
+
+    public class FirebaseApp
+    {
+        public static FirebaseApp DefaultInstance { get; } = new FirebaseApp();
+        public static Task<DependencyStatus> CheckAndFixDependenciesAsync() => Task.FromResult(DependencyStatus.Available);
+    }
+}
