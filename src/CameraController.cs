@@ -45,6 +45,10 @@ public partial class CameraController : MonoBehaviour
 
     private CarControllerMobile myCar;		        //Player car for its avalibility status
 
+    public Vector3 offset;                          //mode 0's offset from the target
+    Vector3 tempPos;                                /*Temperory position to return back*/
+    Vector3 pridictedPos;                           /*Where the camera goes this frame, checked for collisions*/
+
 
     // Use this for initialization
     void Start()

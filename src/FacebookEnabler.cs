@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FacebookEnabler : MonoBehaviour
+{
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}
