@@ -15,10 +15,14 @@ public class ADRemover : MonoBehaviour, IStoreListener
     {
 
         EnableDisableAds(PlayerPrefs.GetInt("ADsRemoved", 0));
+        RestorePurchase();
     }
 
     public void RestorePurchase()
     {
+        var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+        builder.AddProduct(removeAdsID, ProductType.NonConsumable);
+        UnityPurchasing.Initialize(this, builder);
     }
 
     private static Action<bool> cr;

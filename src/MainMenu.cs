@@ -255,11 +255,11 @@ public class MainMenu : MonoBehaviour
 		x = angles.y;
 		y = angles.x+15;
 
+		//UPDATE LEVEL FIELD
+        UpdateLevelProgress(PlayerPrefs.GetInt("XP",0));
 		//SHOW CAR
 		currentCar = PlayerPrefs.GetInt("CarType", 0);
 		ShowCurrentCar(currentCar);
-		//UPDATE LEVEL FIELD
-        UpdateLevelProgress(PlayerPrefs.GetInt("XP",0));
 
 		//NO OF BOTS
 		noOfBots = Random.Range( minBots, maxBots );

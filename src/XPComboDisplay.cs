@@ -41,8 +41,7 @@ public class XPComboDisplay : MonoBehaviour
             {
                 if (shake)
                 {
-                    // Only the vertical offset is scaled by shakeDist.
-                    myTrans.anchoredPosition = ancPos + new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f) * shakeDist);
+                    myTrans.anchoredPosition = ancPos + new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)) * shakeDist;
                 } else {
                     myTrans.anchoredPosition = ancPos;
                 }
