@@ -63,7 +63,7 @@ public static class Scenes
     static GameObject Notice(string name, string text)
     {
         Notifier notice = UI<Notifier>(name, assets);
-        notice.label = Label("Text", notice.transform, text);
+        notice.label = Label("NoticeText", notice.transform, text);
         return notice.gameObject;
     }
 
@@ -110,7 +110,7 @@ public static class Scenes
         uiPlayer = Obj("UISound", assets, typeof(AudioSource));
         hitMarker = UI<HitMarker>("HitMarker", assets).gameObject;
         XPComboDisplay info = UI<XPComboDisplay>("Info", assets);
-        info.label = Label("Text", info.transform);
+        info.label = Label("InfoText", info.transform);
         info.gameObject.AddComponent<Notifier>().lifeTime = 5;
         infoText = info.gameObject;
     }
@@ -212,14 +212,14 @@ public static class Scenes
         hud.healthBlinker = hud.health.gameObject.AddComponent<Blinker>();
         hud.clock = UI<Image>("Clock", canvas);
         hud.timeBlinker = Hidden(UI<Blinker>("Timer", canvas));
-        hud.timeText = Label("TimeLeft", hud.timeBlinker.transform);
+        hud.timeText = Label("TimeLeft", canvas);
         hud.startDisconnectBlinker = Hidden(UI<Blinker>("Disconnecting", canvas));
         hud.progressHolder = Panel("Progress", canvas).gameObject;
         hud.levelBar = UI<Image>("LevelBar", hud.progressHolder.transform);
         hud.currentLevelText = Label("LevelText", hud.progressHolder.transform);
         hud.gunBlinker = guns.Select(g => UI<Blinker>(g + "Icon", canvas)).ToArray();
         hud.xpDisplay = UI<XPComboDisplay>("ComboXP", canvas);
-        hud.xpDisplay.label = Label("Text", hud.xpDisplay.transform);
+        hud.xpDisplay.label = Label("ComboText", hud.xpDisplay.transform);
         hud.xpDisplay.gameObject.AddComponent<CanvasGroup>();
         hud.comboTexts = new[] { "Double Kill", "Triple Kill", "Rampage" };
         hud.comboSounds = hud.comboTexts.Select(t => Asset<AudioClip>(t)).ToArray();
