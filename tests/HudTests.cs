@@ -19,6 +19,15 @@ public class HudTests : GameTest
     static string[] Notices() => Object.FindObjectsOfType<Notifier>().Select(n => n.label.text).ToArray();
 
     [Fact]
+    public void G4_AClientIsToldWhoHostsTheGame()
+    {
+        GameScene();
+        Find<MatchManager>().hostName = "Hoster";
+        Wait(0.1f);
+        Assert.Equal("This Game is hosted by <color=#FFCC00>Hoster</color> ", Shown("InfoText"));
+    }
+
+    [Fact]
     public void G5_KillsWithinTheWindowMakeCombosAndMultiplyXP()
     {
         Play(6);
@@ -62,7 +71,9 @@ public class HudTests : GameTest
         hud.PowerNotifierPlayerKill("Bot A");
         hud.PowerNotifierPowerUp(PowerUp.PowerUpTypes.Rocket);
         hud.PlayerWin();
-        hud.CreateHitMarker(PlayerCar().transform.position);
+        Transform cam = Find<CameraController>().transform;
+        hud.CreateHitMarker(cam.position + cam.right * 10);
+        Assert.Equal(270, Find<HitMarker>().transform.localRotation.eulerAngles.z, 1);
         Assert.Equal(new[] { "Killed by Bot A", "Rocket picked up", "You won!", "Level up!" }, Notices());
         Assert.Equal(5 + 200 + 20, Private<int>(hud, "currentXP"));
         Assert.NotNull(Find<HitMarker>());

@@ -104,7 +104,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void G4_TheFeedAnnouncesNamedJoinersAndDeaths()
+    public void TheFeedAnnouncesNamedJoinersAndDeaths()
     {
         MatchManager man = Play(6);
         GameObject newcomer = Object.Instantiate(man.carTypes[0]);

@@ -28,6 +28,8 @@ public class MenuTests : GameTest
         Assert.Equal(0.5f, AudioListener.volume);
         Assert.Equal("touch and drag anywhere on the screen to drive", Shown("ControlHint"));
         Assert.Equal(3, menu.upgradeHolder.childCount);
+        Assert.Equal("Skidmark", menu.skidmarkDisplay.sprite.name);
+        Assert.InRange(int.Parse(Shown("Bots")), 6, 15);
         Assert.True(MatchDataTransfer.fireBaseInitialized);
         float shine = menu.shinePivot.anchoredPosition.x;
         Assert.DoesNotContain("GameAnalytics initialized", Log);
