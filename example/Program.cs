@@ -30,6 +30,8 @@ public static class Program
         }
     }
 
+    static GameObject Named(string name) => GameObject.Find(name) ?? throw new ArgumentException("no object named " + name);
+
     static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
     public static void Do(string line)
@@ -53,13 +55,13 @@ public static class Program
                     Console.WriteLine("[gui] " + label);
                 return;
             case "type":
-                GameObject.Find(words[1]).GetComponent<InputField>().text = string.Join(" ", words.Skip(2));
+                Named(words[1]).GetComponent<InputField>().text = string.Join(" ", words.Skip(2));
                 return;
             case "slide":
-                GameObject.Find(words[1]).GetComponent<Slider>().value = Num(last);
+                Named(words[1]).GetComponent<Slider>().value = Num(last);
                 return;
             case "toggle":
-                GameObject.Find(words[1]).GetComponent<Toggle>().isOn = bool.Parse(last);
+                Named(words[1]).GetComponent<Toggle>().isOn = bool.Parse(last);
                 return;
             case "axis":
                 Input.SetAxis(string.Join(" ", words.Skip(1).Take(words.Length - 2)), Num(last));
@@ -71,7 +73,7 @@ public static class Program
             case "drag":
             case "release":
                 PointerEventData ped = new PointerEventData(null) { position = new Vector2(Num(words[2]), Num(words[3])) };
-                foreach (Component c in GameObject.Find(words[1]).GetComponents<Component>())
+                foreach (Component c in Named(words[1]).GetComponents<Component>())
                 {
                     if (words[0] == "touch" && c is IPointerDownHandler down)
                         down.OnPointerDown(ped);
@@ -93,7 +95,7 @@ public static class Program
         string method = call.Substring(dot + 1);
         MonoBehaviour receiver = Object.FindObjectsOfType<MonoBehaviour>()
             .Where(b => (b.GetType().Name == target[0] || b.name == target[0]) && b.GetType().GetMethod(method) != null)
-            .ElementAt(target.Length > 1 ? int.Parse(target[1]) - 1 : 0);
+            .ElementAtOrDefault(target.Length > 1 ? int.Parse(target[1]) - 1 : 0) ?? throw new ArgumentException("nothing answers " + call);
         MethodInfo m = receiver.GetType().GetMethod(method);
         Type type = m.GetParameters().Select(p => p.ParameterType).FirstOrDefault();
         object value = type == null ? null
