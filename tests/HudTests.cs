@@ -72,7 +72,7 @@ public class HudTests : GameTest
         hud.PowerNotifierPowerUp(PowerUp.PowerUpTypes.Rocket);
         hud.PlayerWin();
         Transform cam = Find<CameraController>().transform;
-        hud.CreateHitMarker(cam.position + cam.right * 10);
+        hud.CreateHitMarker(cam.position + cam.rotation * Vector3.right * 10);
         Assert.Equal(270, Find<HitMarker>().transform.localRotation.eulerAngles.z, 1);
         Assert.Equal(new[] { "Killed by Bot A", "Rocket picked up", "You won!", "Level up!" }, Notices());
         Assert.Equal(5 + 200 + 20, Private<int>(hud, "currentXP"));

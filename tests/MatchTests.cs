@@ -133,7 +133,7 @@ public class MatchTests : GameTest
         Do("touch SteerWheel 300 400");
         Do("drag SteerWheel 340 390");
         Wait(1);
-        Assert.True(Vector3.Dot(car.transform.position - start, facing) > 15);
+        Assert.True((car.transform.position - start - facing * 20).magnitude < 3);
         Assert.True(Mathf.DeltaAngle(heading, car.transform.eulerAngles.y) > 5);
         Do("release SteerWheel 340 390");
         Wait(0.1f);
@@ -167,9 +167,8 @@ public class MatchTests : GameTest
         CameraController cam = Find<CameraController>();
         Transform car = PlayerCar().transform;
         Wait(3);
-        Vector3 away = cam.transform.position - car.position;
-        Assert.Equal(12, new Vector2(away.x, away.z).magnitude, 2);
-        Assert.True(Vector3.Dot(away, car.forward) < -11);
+        Vector3 behind = car.position - car.forward * 12 - cam.transform.position;
+        Assert.True(new Vector2(behind.x, behind.z).magnitude < 1);
         Assert.Equal(75, cam.childCam.GetComponent<Camera>().fieldOfView);
         cam.ChangeMode();
         Assert.Equal(0, PlayerPrefs.GetInt("CameraMode", -1));
@@ -215,7 +214,7 @@ public class MatchTests : GameTest
         bot.transform.position = target.position + new Vector3(0, 0, -200);
         bot.transform.rotation = Quaternion.Euler(0, 180, 0);
         Wait(3);
-        Assert.True(Vector3.Dot(bot.transform.forward, (target.position - bot.transform.position).normalized) > 0.95f);
+        Assert.True((bot.transform.forward - (target.position - bot.transform.position).normalized).magnitude < 0.3f);
         Assert.Equal(15, bot.GetComponent<Rigidbody>().velocity.magnitude, 2);
         bot.transform.position = target.position;
         Wait(0.3f);

@@ -37,10 +37,7 @@ namespace GoogleMobileAds.Api
 
     public enum AdPosition { Top, Bottom }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message { get; set; }
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
     public class CustomNativeEventArgs : EventArgs { }
 
@@ -66,7 +63,10 @@ namespace GoogleMobileAds.Api
             MobileAdsEventExecutor.Later(() =>
             {
                 if (string.IsNullOrEmpty(unitId))
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No ad unit id" });
+                {
+                    Debug.Log("Ads: " + kind + " failed to load: no ad unit id");
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
+                }
                 else
                 {
                     loaded = true;

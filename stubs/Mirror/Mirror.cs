@@ -10,9 +10,7 @@ namespace Mirror
     public class SyncVarAttribute : Attribute { }
     public class CommandAttribute : Attribute { }
     public class TargetRpcAttribute : Attribute { }
-    public class ClientRpcAttribute : Attribute { }
     public class ClientAttribute : Attribute { }
-    public class ServerAttribute : Attribute { }
     public class ServerCallbackAttribute : Attribute { }
 
     public class NetworkConnection { }
