@@ -235,7 +235,7 @@ public class PlayerObjectNetwork : NetworkBehaviour
     {
         if (agent1.k == agent2.k && agent1.d == agent2.d)
         {
-            return tempBoard.IndexOf(agent1).CompareTo(tempBoard.IndexOf(agent2));
+            return leaderboardContents.FindIndex(x => x.tab == agent1.tab).CompareTo(leaderboardContents.FindIndex(x => x.tab == agent2.tab));
 
         }
         else if (agent1.k == agent2.k)

@@ -64,6 +64,10 @@ public class MatchTests : GameTest
         Wait(0.1f);
         Assert.Equal(new[] { "1 Bot2 3 1", "2 Bot1 3 2", "3 Alice 1 0", "4 Bot3 1 0", "5 Bot4 0 0", "6 Bot5 0 0", "7 Bot6 0 0" }, Rows(man));
         Assert.Equal(Color.green, man.leaderboad.transform.GetChild(2).GetComponent<LeaderboardTab>().bg.color);
+        for (int i = 0; i < 7; i++)
+            Score(man, i, i % 2 == 0 && i < 3 ? 1 : 0, 0);
+        Wait(0.1f);
+        Assert.Equal(new[] { "1 Alice 1 0", "2 Bot2 1 0", "3 Bot1 0 0" }, Rows(man).Take(3));
     }
 
     [Fact]
