@@ -28,6 +28,8 @@ public static class Program
                 Console.WriteLine("Error: " + (e.InnerException ?? e).Message);
             }
         }
+        // The end of input closes the app, and Unity writes the preferences then.
+        PlayerPrefs.Save();
     }
 
     static GameObject Named(string name) => GameObject.Find(name) ?? throw new ArgumentException("no object named " + name);
@@ -93,6 +95,13 @@ public static class Program
         int dot = call.LastIndexOf('.');
         string[] target = call.Substring(0, dot).Split('#');
         string method = call.Substring(dot + 1);
+        if (method == "SetActive")
+        {
+            // A button's click list can show or hide any scene object, hidden ones too.
+            Transform found = SceneManager.GetActiveScene().GetRootGameObjects().Select(r => Under(r.transform, target[0])).FirstOrDefault(t => t);
+            (found ?? throw new ArgumentException("no object named " + target[0])).gameObject.SetActive(bool.Parse(argument));
+            return;
+        }
         MonoBehaviour receiver = Object.FindObjectsOfType<MonoBehaviour>()
             .Where(b => (b.GetType().Name == target[0] || b.name == target[0]) && b.GetType().GetMethod(method) != null)
             .ElementAtOrDefault(target.Length > 1 ? int.Parse(target[1]) - 1 : 0) ?? throw new ArgumentException("nothing answers " + call);
@@ -107,6 +116,10 @@ public static class Program
         m.Invoke(receiver, type == null ? null : new[] { value });
     }
 
+    static Transform Under(Transform t, string name) =>
+        t.name == name ? t : Enumerable.Range(0, t.childCount).Select(i => Under(t.GetChild(i), name)).FirstOrDefault(f => f);
+
+    // Unity's renderer would draw these; here texts, images, sliders and moving things print as words.
     static void Print(Transform t)
     {
         if (!t.gameObject.activeSelf)
@@ -114,6 +127,16 @@ public static class Program
         Text text = t.GetComponent<Text>();
         if (text && text.enabled && text.text != "")
             Console.WriteLine(t.name + ": " + text.text);
+        Image image = t.GetComponent<Image>();
+        if (image && image.enabled && (image.sprite || image.fillAmount < 1 || !image.color.Equals(Color.white)))
+            Console.WriteLine($"{t.name}: [image {(image.sprite ? image.sprite.name : "none")}, fill {image.fillAmount:0.00}, {image.color}]");
+        Slider slider = t.GetComponent<Slider>();
+        if (slider && slider.enabled)
+            Console.WriteLine($"{t.name}: [slider {slider.value:0.00}]");
+        Rigidbody body = t.GetComponent<Rigidbody>();
+        Rigidbody2D body2D = t.GetComponent<Rigidbody2D>();
+        if (body || body2D || t.GetComponent<Camera>())
+            Console.WriteLine($"{t.name}: [at {t.position}, heading {t.eulerAngles.y:0.0}, moving {(body ? body.velocity : body2D ? body2D.velocity : Vector3.zero)}]");
         for (int i = 0; i < t.childCount; i++)
             Print(t.GetChild(i));
     }

@@ -94,6 +94,7 @@ public static class Scenes
         UpgradeSelector panel = UI<UpgradeSelector>("UpgradePanel", assets);
         panel.icon = UI<Image>("Icon", panel.transform);
         panel.lockIcon = UI<Image>("Lock", panel.transform);
+        panel.lockIcon.sprite = Asset<Sprite>("Lock");
         panel.unlockText = Label("UnlockText", panel.transform);
         upgradePanel = panel.gameObject;
         upgrades = new[] { new MainMenu.UpgradeData { upgrade = Obj("Skidmark", assets), icon = Asset<Sprite>("Skidmark"), upgradetype = MainMenu.UpgradeTypes.skidmark, unlocksAt = 1 },
@@ -148,6 +149,7 @@ public static class Scenes
         menu.selectedText = Label("Selected", canvas, "SELECTED");
         menu.unlockStatus = Label("UnlockStatus", canvas);
         menu.lockIcon = UI<Image>("Lock", canvas);
+        menu.lockIcon.sprite = Asset<Sprite>("Lock");
         menu.levelText = Label("Level", canvas);
         menu.levelProgress = UI<Image>("LevelProgress", canvas);
         menu.nameField = UI<InputField>("NameField", canvas);
@@ -217,7 +219,12 @@ public static class Scenes
         hud.progressHolder = Panel("Progress", canvas).gameObject;
         hud.levelBar = UI<Image>("LevelBar", hud.progressHolder.transform);
         hud.currentLevelText = Label("LevelText", hud.progressHolder.transform);
-        hud.gunBlinker = guns.Select(g => UI<Blinker>(g + "Icon", canvas)).ToArray();
+        hud.gunBlinker = guns.Select(g =>
+        {
+            Blinker icon = UI<Blinker>(g + "Icon", canvas);
+            icon.gameObject.AddComponent<Image>().sprite = Asset<Sprite>(g);
+            return icon;
+        }).ToArray();
         hud.xpDisplay = UI<XPComboDisplay>("ComboXP", canvas);
         hud.xpDisplay.label = Label("ComboText", hud.xpDisplay.transform);
         hud.xpDisplay.gameObject.AddComponent<CanvasGroup>();

@@ -69,7 +69,7 @@ namespace UnityEngine
             Labels.Clear();
             pendingScene = null;
             SceneManager.Reset();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Reset();
             Input.Reset();
             Time.time = Time.deltaTime = 0;
             Time.timeScale = 1;

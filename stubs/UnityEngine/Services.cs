@@ -2,6 +2,8 @@
 // placeholders, physics and immediate-mode GUI labels.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 
 namespace UnityEngine
@@ -16,16 +18,42 @@ namespace UnityEngine
         public static float timeScale = 1;
     }
 
+    // Kept in memory; read from one plain file in the working directory at first use, written on Save and at quit.
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static readonly CultureInfo invariant = CultureInfo.InvariantCulture;
+        static string file = "PlayerPrefs.txt";
+        static Dictionary<string, object> stored;
+        static Dictionary<string, object> values => stored ??= Load();
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
-        public static void DeleteAll() => values.Clear();
+
+        // A line a key: the key, its type and its value, split by tabs.
+        static Dictionary<string, object> Load()
+        {
+            Dictionary<string, object> read = new Dictionary<string, object>();
+            if (file != null && File.Exists(file))
+                foreach (string[] line in File.ReadAllLines(file).Select(l => l.Split('\t', 3)))
+                    read[line[0]] = line[1] == "int" ? int.Parse(line[2], invariant) : line[1] == "float" ? float.Parse(line[2], invariant) : line[2];
+            return read;
+        }
+
+        public static void Save()
+        {
+            if (file != null)
+                File.WriteAllLines(file, values.Select(kv => kv.Key + "\t" + (kv.Value is int ? "int" : kv.Value is float ? "float" : "string") + "\t" + Convert.ToString(kv.Value, invariant)));
+        }
+
+        // The tests start from empty preferences and keep them off the disk.
+        internal static void Reset()
+        {
+            stored = new Dictionary<string, object>();
+            file = null;
+        }
     }
 
     // Axes and tilt come from the host, which sets them as a device's input would.
@@ -61,7 +89,11 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate;
         public static event Action quitting;
-        public static void Quit() => quitting?.Invoke();
+        public static void Quit()
+        {
+            quitting?.Invoke();
+            PlayerPrefs.Save();
+        }
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
 
