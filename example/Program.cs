@@ -11,11 +11,14 @@ using Object = UnityEngine.Object;
 
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
         bool quit = false;
         Application.quitting += () => quit = true;
-        Scenes.Boot();
+        if (args.FirstOrDefault() == "pong")
+            Scenes.BootPong();
+        else
+            Scenes.Boot();
         string line;
         while (!quit && (line = Console.ReadLine()) != null)
         {

@@ -1,5 +1,5 @@
-// Does Unity's part for the start: builds the "Menu" and "Game" scenes in code when SceneManager.sceneLoaded names
-// them, with the objects and prefabs their scripts reference. Engine scenes are not rebuilt here; art (sprites,
+// Does Unity's part for the start: builds the "Menu" and "Game" scenes (or, for `pong`, the "Pong" scene) in code when
+// SceneManager.sceneLoaded names them, with the objects and prefabs their scripts reference. Engine scenes are not rebuilt here; art (sprites,
 // clips, materials) is a blank placeholder with a name.
 using System;
 using System.Linq;
@@ -33,6 +33,33 @@ public static class Scenes
         };
         SceneManager.LoadScene("Menu");
         EngineLoop.Step(Frame);
+    }
+
+    // The Pong of the scripts Ball and Player: the host's player is a racket right of the centre; the "Pong" scene holds
+    // the ball at the centre and the other side's racket, standing as a second player's would.
+    public static void BootPong()
+    {
+        Transform prefabs = Obj("Prefabs", null).transform;
+        prefabs.gameObject.SetActive(false);
+        Object.DontDestroyOnLoad(prefabs);
+        NetworkManager manager = Obj("NetworkManager", null).AddComponent<NetworkManager>();
+        manager.playerPrefab = Racket(prefabs, new Vector3(10, -1));
+        manager.onlineScene = "Pong";
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            Obj("Ball", null, typeof(NetworkIdentity), typeof(Rigidbody2D), typeof(Collider2D), typeof(Ball));
+            Racket(null, new Vector3(-10, 0));
+        };
+        manager.StartHost();
+        EngineLoop.Step(Frame);
+    }
+
+    static GameObject Racket(Transform parent, Vector3 position)
+    {
+        GameObject racket = Obj("Racket", parent, typeof(NetworkIdentity), typeof(Rigidbody2D), typeof(Collider2D), typeof(Player));
+        racket.transform.position = position;
+        racket.transform.localScale = new Vector3(1, 4, 1);
+        return racket;
     }
 
     static GameObject Obj(string name, Transform parent, params Type[] types)
