@@ -1,6 +1,6 @@
 // Does Unity's part for the start: builds the "Menu" and "Game" scenes (or, for `pong`, the "Pong" scene) in code when
-// SceneManager.sceneLoaded names them, with the objects and prefabs their scripts reference. Engine scenes are not rebuilt here; art (sprites,
-// clips, materials) is a blank placeholder with a name.
+// SceneManager.sceneLoaded names them, with the objects and prefabs their scripts reference. Engine scenes are not
+// rebuilt here; art (sprites, clips, materials) is a blank placeholder with a name.
 using System;
 using System.Linq;
 using Mirror;
