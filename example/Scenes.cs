@@ -39,11 +39,8 @@ public static class Scenes
     // the ball at the centre and the other side's racket, standing as a second player's would.
     public static void BootPong()
     {
-        Transform prefabs = Obj("Prefabs", null).transform;
-        prefabs.gameObject.SetActive(false);
-        Object.DontDestroyOnLoad(prefabs);
         NetworkManager manager = Obj("NetworkManager", null).AddComponent<NetworkManager>();
-        manager.playerPrefab = Racket(prefabs, new Vector3(10, -1));
+        manager.playerPrefab = Racket(Store("Prefabs"), new Vector3(10, -1));
         manager.onlineScene = "Pong";
         SceneManager.sceneLoaded += (scene, mode) =>
         {
@@ -95,11 +92,17 @@ public static class Scenes
     }
 
     // Prefabs live under an inactive object kept across scenes, as assets do.
+    static Transform Store(string name)
+    {
+        Transform store = Obj(name, null).transform;
+        store.gameObject.SetActive(false);
+        Object.DontDestroyOnLoad(store);
+        return store;
+    }
+
     static void BuildAssets()
     {
-        assets = Obj("Assets", null).transform;
-        assets.gameObject.SetActive(false);
-        Object.DontDestroyOnLoad(assets);
+        assets = Store("Assets");
 
         CustomNetworkManager cnm = Obj("NetworkManager", assets).AddComponent<CustomNetworkManager>();
         cnm.playerPrefab = Obj("Player", assets, typeof(NetworkIdentity), typeof(PlayerObjectNetwork));
