@@ -21,6 +21,7 @@ public class ADDisplay : MonoBehaviour
     public string android_RewardPlacementID;
     public string android_AppId;
     int consentValue;
+    AdColonyMediationExtras myAdColonyExtras;
     bool wasIsCustom;
     MainMenu wasMenu;
     private float lastVolume = 1f;
@@ -56,7 +57,7 @@ public class ADDisplay : MonoBehaviour
         MobileAds.Initialize(appId);
         Chartboost.RestrictDataCollection(!isTargeting);
         UnityAds.SetGDPRConsentMetaData(isTargeting);
-        AdColonyMediationExtras myAdColonyExtras = new AdColonyMediationExtras();
+        myAdColonyExtras = new AdColonyMediationExtras();
         myAdColonyExtras.SetGDPRRequired(true);
         myAdColonyExtras.SetGDPRConsentString(PlayerPrefs.GetInt("Consent", 1).ToString());
 
@@ -115,7 +116,7 @@ public class ADDisplay : MonoBehaviour
         }
         // Get singleton reward based video ad reference.
         this.rewardBasedVideo = RewardBasedVideoAd.Instance;
-        var request = new AdRequest.Builder().AddExtra("npa", consentValue.ToString()).Build();
+        var request = new AdRequest.Builder().AddExtra("npa", consentValue.ToString()).AddMediationExtras(myAdColonyExtras).Build();
         this.rewardBasedVideo.LoadAd(request, this.rewardPlacementID);
         this.rewardBasedVideo.OnAdFailedToLoad -= new System.EventHandler<GoogleMobileAds.Api.AdFailedToLoadEventArgs>(this.HandleReward);
         this.rewardBasedVideo.OnAdFailedToLoad += new System.EventHandler<GoogleMobileAds.Api.AdFailedToLoadEventArgs>(this.HandleReward);
@@ -144,9 +145,13 @@ public class ADDisplay : MonoBehaviour
             return;
         }
 
+        if (bannerView != null)
+        {
+            bannerView.Destroy();
+        }
         bannerView = new BannerView(bannerPlacementID, AdSize.SmartBanner, AdPosition.Bottom);
 
-        var request = new AdRequest.Builder().AddExtra("npa", consentValue.ToString()).Build();
+        var request = new AdRequest.Builder().AddExtra("npa", consentValue.ToString()).AddMediationExtras(myAdColonyExtras).Build();
         bannerView.LoadAd(request);
         bannerView.OnAdFailedToLoad += new System.EventHandler<GoogleMobileAds.Api.AdFailedToLoadEventArgs>(this.HandleBanner);
 
@@ -160,9 +165,13 @@ public class ADDisplay : MonoBehaviour
         {
             return;
         }
+        if (this.interstitial != null)
+        {
+            this.interstitial.Destroy();
+        }
         // Initialize an InterstitialAd.
         this.interstitial = new InterstitialAd(interstitialPlacementID);
-        var request = new AdRequest.Builder().AddExtra("npa", consentValue.ToString()).Build();
+        var request = new AdRequest.Builder().AddExtra("npa", consentValue.ToString()).AddMediationExtras(myAdColonyExtras).Build();
         // Load the interstitial with the request.
         this.interstitial.LoadAd(request);
         
@@ -223,5 +232,6 @@ public class ADDisplay : MonoBehaviour
         }
         Chartboost.RestrictDataCollection(!isTargeting);
         UnityAds.SetGDPRConsentMetaData(isTargeting);
+        myAdColonyExtras.SetGDPRConsentString(PlayerPrefs.GetInt("Consent", 1).ToString());
     }
 }

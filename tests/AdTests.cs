@@ -33,11 +33,15 @@ public class AdTests : GameTest
     {
         MainMenu menu = Menu();
         Find<ADDisplay>().interstitialPlacementID = "";
+        Find<ADDisplay>().bannerPlacementID = "";
+        Find<ADDisplay>().HandleBanner(null, null);
         MatchDataTransfer.playedFirstGame = true;
         Wait(0.1f);
         menu.BeforePlayInterstital(false);
         Wait(0.2f);
         Assert.True(Regex.Matches(Log, "interstitial '' requested").Count > 1);
+        Assert.True(Regex.Matches(Log, "banner '' requested").Count > 1);
+        Assert.Equal(Regex.Matches(Log, "banner '.*' requested").Count - 1, Regex.Matches(Log, "banner removed").Count);
         menu.CancelGame();
         menu.BeforePlayInterstital(false);
         Assert.Equal(1, Time.timeScale);

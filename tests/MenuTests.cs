@@ -171,7 +171,7 @@ public class MenuTests : GameTest
         Wait(0.1f);
         menu.BeforePlayInterstital(false);
         Wait(0.1f);
-        Assert.Contains("interstitial 'interstitial-unit' requested with npa 1", Log);
+        Assert.Contains("interstitial 'interstitial-unit' requested with npa 1, gdpr_required True, gdpr_consent_string 0", Log);
         menu.PrivacyPolicy();
         Assert.Contains("OpenURL: " + menu.privacyURL, Log);
     }

@@ -15,6 +15,7 @@ namespace GoogleMobileAds.Api
     public class AdRequest
     {
         public Dictionary<string, string> Extras { get; } = new Dictionary<string, string>();
+        public List<Mediation.MediationExtras> MediationExtras { get; } = new List<Mediation.MediationExtras>();
 
         public class Builder
         {
@@ -23,6 +24,12 @@ namespace GoogleMobileAds.Api
             public Builder AddExtra(string key, string value)
             {
                 request.Extras[key] = value;
+                return this;
+            }
+
+            public Builder AddMediationExtras(Mediation.MediationExtras extras)
+            {
+                request.MediationExtras.Add(extras);
                 return this;
             }
 
@@ -59,7 +66,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            Debug.Log("Ads: " + kind + " '" + unitId + "' requested with " + string.Join(", ", request.Extras.Select(e => e.Key + " " + e.Value)));
+            Debug.Log("Ads: " + kind + " '" + unitId + "' requested with " + string.Join(", ", request.Extras.Concat(request.MediationExtras.SelectMany(m => m.Extras)).Select(e => e.Key + " " + e.Value)));
             MobileAdsEventExecutor.Later(() =>
             {
                 if (string.IsNullOrEmpty(unitId))
@@ -76,6 +83,8 @@ namespace GoogleMobileAds.Api
         }
 
         public bool IsLoaded() => loaded;
+
+        public void Destroy() => Debug.Log("Ads: " + kind + " removed");
 
         public virtual void Show()
         {
@@ -95,7 +104,6 @@ namespace GoogleMobileAds.Api
     {
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) : base("banner", adUnitId) { }
         public override void Show() => Debug.Log("Ads: banner shown");
-        public void Destroy() => Debug.Log("Ads: banner removed");
     }
 
     public class InterstitialAd : StandInAd
