@@ -134,7 +134,7 @@ public class PlayerObjectNetwork : NetworkBehaviour
         {
             leaderboardContents = new List<leaderboardContent>();
         }
-        if(leaderboardContents.Count == man.playersInGame.Count)
+        if(leaderboardContents.Count == man.playersInGame.Count && leaderboardContents.TrueForAll(x => x.car))
         {
             return;
         }
@@ -163,6 +163,7 @@ public class PlayerObjectNetwork : NetworkBehaviour
 
             if (tempOBJ)
             {
+                isNEW |= !temp.car;//a car that reaches this client after its entry is new too
                 temp.car = tempOBJ.GetComponent<CarControllerMobile>();
                 if (isNEW && newPlayerCheck > 0)
                 {
@@ -213,6 +214,7 @@ public class PlayerObjectNetwork : NetworkBehaviour
                 tempBoard[i].tab.UpdateInfo((temppos + 1).ToString(), null, tempBoard[i].k.ToString(), tempBoard[i].d.ToString());
                 if (tempBoard[i].car)
                 {
+                    tempBoard[i].tab.gameObject.SetActive(true);
                     tempBoard[i].tab.UpdateInfo(null, tempBoard[i].car.GetCarName(), null, null);
                     
                     if (tempBoard[i].car.netId == myCar)
@@ -338,8 +340,8 @@ public class PlayerObjectNetwork : NetworkBehaviour
                     {
                         consoleDisplay.NewPlayerConnected(newJoined[i].GetCarName());
                         newJoined.RemoveAt(i);
+                        break;
                     }
-                    break;
                 }
             }
             yield return null;

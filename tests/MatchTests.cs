@@ -125,6 +125,18 @@ public class MatchTests : GameTest
         Assert.Matches("^<color=#00ffffff>Alice</color> (wrecked|smashed|crushed) <color=#a52a2aff>Bob</color>$", last.text);
         Wait(5.1f);
         Assert.Equal(0, feed.contentHolder.childCount);
+
+        // a joiner whose row comes before its car reaches this client
+        uint lateId = newcomer.GetComponent<NetworkIdentity>().netId + 1;
+        man.CallCmdJoinLeaderboard(lateId);
+        Wait(0.5f);
+        GameObject late = Object.Instantiate(man.carTypes[0]);
+        NetworkServer.Spawn(late);
+        Assert.Equal(lateId, late.GetComponent<NetworkIdentity>().netId);
+        late.GetComponent<CarControllerMobile>().CallCmdSetCarName("Latecomer");
+        Wait(0.5f);
+        Assert.Contains(Rows(man), r => r.Contains("Latecomer"));
+        Assert.Equal("<color=#FFCC00>Latecomer</color> has joined the game", Shown("InfoText"));
     }
 
     [Fact]
