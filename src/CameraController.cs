@@ -70,7 +70,7 @@ public partial class CameraController : MonoBehaviour
     {
         float distToLerp = borderFadeMax - borderFadeMin;  //total distance to lerp
         float awayDist = borderModel.bounds.size.x / 2;    //centre to border wall distance
-        float getDist = (Vector2.zero - new Vector2(transform.position.x, transform.position.y)).magnitude;		//Distance between my object and zero point
+        float getDist = (Vector2.zero - new Vector2(transform.position.x, transform.position.z)).magnitude;		//Distance between my object and zero point
         Color savedBorderColor = borderMat.color;     //to store border colour
 
 
