@@ -23,12 +23,14 @@ public class CarControllerMobile : NetworkBehaviour
         return carName;
     }
 
-    public void CallCmdSetCarName(string passedName)
+    [Command]
+    public void CmdSetCarName(string passedName)
     {
         carName = passedName;
     }
 
-    public void CallCmdNameChanged()
+    [Command]
+    public void CmdNameChanged()
     {
         nameHeader.text = carName;
     }
@@ -91,7 +93,8 @@ public class CarControllerMobile : NetworkBehaviour
         radarTarget.position = new Vector3(transform.position.x, radarTarget.position.y, transform.position.z);
     }
 
-    public void CallCmdAssignWeapon(string weaponName)
+    [Command]
+    public void CmdAssignWeapon(string weaponName)
     {
         WeaponController weapon = GetComponent<WeaponManager>().GetWeapon(weaponName);
         if (!weapon)

@@ -80,13 +80,15 @@ public class MatchManager : NetworkBehaviour
         return isFinished;
     }
 
-    public void CallCmdJoinLeaderboard(uint carId)
+    [Command]
+    public void CmdJoinLeaderboard(uint carId)
     {
         playersInGame.Add(new playerInGame { carID = carId });
     }
 
     //BOTS FOR THE HOST'S MATCH, EACH DRIVEN TOWARD THE AI TARGETS
-    public void CallCmdSpawnBotCars(int count, NetworkIdentity identity)
+    [Command]
+    public void CmdSpawnBotCars(int count, NetworkIdentity identity)
     {
         for (int i = 0; i < count; i++)
         {
@@ -97,7 +99,7 @@ public class MatchManager : NetworkBehaviour
             car.isABotCar(true);
             car.SetManager(this);
             NetworkServer.Spawn(bot);
-            CallCmdJoinLeaderboard(bot.GetComponent<NetworkIdentity>().netId);
+            CmdJoinLeaderboard(bot.GetComponent<NetworkIdentity>().netId);
         }
     }
 }

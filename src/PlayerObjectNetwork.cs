@@ -105,7 +105,7 @@ public class PlayerObjectNetwork : NetworkBehaviour
             if (spawned)
             {
                 if (isServer && isLocalPlayer)
-                    man.CallCmdSpawnBotCars(MatchDataTransfer.noOfBots, GetComponent<NetworkIdentity>());
+                    man.CmdSpawnBotCars(MatchDataTransfer.noOfBots, GetComponent<NetworkIdentity>());
 
                 StartCoroutine(NewPlayerJoinerInfo());
                 leaderboardRoutine = StartCoroutine(LeaderboardUpdate());
@@ -268,7 +268,7 @@ public class PlayerObjectNetwork : NetworkBehaviour
         CarControllerMobile car = playerCar.GetComponent<CarControllerMobile>();        
         car.isABotCar(false);
         car.SetManager(man);
-        man.CallCmdJoinLeaderboard(myCar);
+        man.CmdJoinLeaderboard(myCar);
         spawned = true;
         TargetAssignPlayerControls(connectionToClient, myCar);
     }
@@ -281,8 +281,8 @@ public class PlayerObjectNetwork : NetworkBehaviour
         string name_l = PlayerPrefs.GetString("PlayerName", "Player" + Mathf.Round(Random.Range(0, 999)).ToString());
         PlayerPrefs.SetString("PlayerName", name_l);
         car.playerObj = this;
-        car.CallCmdSetCarName(name_l);
-        car.CallCmdNameChanged();
+        car.CmdSetCarName(name_l);
+        car.CmdNameChanged();
         if (man.AmIaHost())
         {
             man.hostName = name_l;
@@ -346,9 +346,5 @@ public class PlayerObjectNetwork : NetworkBehaviour
             }
             yield return null;
         }
-    }
-    private void UNetVersion()
-    {
-
     }
 }

@@ -38,19 +38,19 @@ public class WeaponManager : NetworkBehaviour
         switch (weapon)
         {
             case "Rocket":
-                car.CallCmdAssignWeapon("Rocket");
+                car.CmdAssignWeapon("Rocket");
                 break;
             case "Uzi":
-                car.CallCmdAssignWeapon("Uzi");
+                car.CmdAssignWeapon("Uzi");
                 break;
             case "Sniper":
-                car.CallCmdAssignWeapon("Sniper");
+                car.CmdAssignWeapon("Sniper");
                 break;
             case "Pistol":
-                car.CallCmdAssignWeapon("Pistol");
+                car.CmdAssignWeapon("Pistol");
                 break;
             case "Ak":
-                car.CallCmdAssignWeapon("Ak");
+                car.CmdAssignWeapon("Ak");
                 break;
         }
     }
@@ -74,16 +74,9 @@ public class WeaponManager : NetworkBehaviour
         return null;
     }
 
-
-    void UNetVersion()
-    {
-
-    }
-
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool _changed = base.OnSerialize(writer, forceAll);
-        return _changed;
+        return base.OnSerialize(writer, forceAll);
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

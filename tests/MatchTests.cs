@@ -18,7 +18,7 @@ public class MatchTests : GameTest
         p.deaths = deaths;
         man.playersInGame[entry] = p;
         if (entry > 0)
-            CarOf(man, entry).CallCmdSetCarName("Bot" + entry);
+            CarOf(man, entry).CmdSetCarName("Bot" + entry);
     }
 
     static string[] Rows(MatchManager man) => Enumerable.Range(0, man.leaderboad.transform.childCount)
@@ -113,10 +113,10 @@ public class MatchTests : GameTest
         MatchManager man = Play(6);
         GameObject newcomer = Object.Instantiate(man.carTypes[0]);
         NetworkServer.Spawn(newcomer);
-        man.CallCmdJoinLeaderboard(newcomer.GetComponent<NetworkIdentity>().netId);
+        man.CmdJoinLeaderboard(newcomer.GetComponent<NetworkIdentity>().netId);
         Wait(0.5f);
         Assert.Null(Shown("InfoText"));
-        newcomer.GetComponent<CarControllerMobile>().CallCmdSetCarName("Newbie");
+        newcomer.GetComponent<CarControllerMobile>().CmdSetCarName("Newbie");
         Wait(0.5f);
         Assert.Equal("<color=#FFCC00>Newbie</color> has joined the game", Shown("InfoText"));
         InfoController feed = Find<InfoController>();
@@ -128,12 +128,12 @@ public class MatchTests : GameTest
 
         // a joiner whose row comes before its car reaches this client
         uint lateId = newcomer.GetComponent<NetworkIdentity>().netId + 1;
-        man.CallCmdJoinLeaderboard(lateId);
+        man.CmdJoinLeaderboard(lateId);
         Wait(0.5f);
         GameObject late = Object.Instantiate(man.carTypes[0]);
         NetworkServer.Spawn(late);
         Assert.Equal(lateId, late.GetComponent<NetworkIdentity>().netId);
-        late.GetComponent<CarControllerMobile>().CallCmdSetCarName("Latecomer");
+        late.GetComponent<CarControllerMobile>().CmdSetCarName("Latecomer");
         Wait(0.5f);
         Assert.Contains(Rows(man), r => r.Contains("Latecomer"));
         Assert.Equal("<color=#FFCC00>Latecomer</color> has joined the game", Shown("InfoText"));
