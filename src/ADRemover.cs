@@ -40,14 +40,14 @@ public class ADRemover : MonoBehaviour, IStoreListener
         EnableDisableAds(PlayerPrefs.GetInt("ADsRemoved", 0));
     }
 
-    void EnableDisableAds(int ed)
+    void EnableDisableAds(int adsRemoved)
     {
         ADDisplay ad = FindObjectOfType<ADDisplay>();
         if (ad == null)
         {
             return;
         }
-        switch (ed)
+        switch (adsRemoved)
         {
             case 0:
                 break;
@@ -67,7 +67,7 @@ public class ADRemover : MonoBehaviour, IStoreListener
         return PurchaseProcessingResult.Complete;
     }
 
-    public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
     }
 

@@ -14,7 +14,7 @@ public class Ball : NetworkBehaviour
         GetComponent<Rigidbody2D>().velocity = Vector2.right * speed;
     }
 
-    float HitFacgtor(Vector2 ballPos, Vector2 racketPos,
+    float HitFactor(Vector2 ballPos, Vector2 racketPos,
                      float racketHeight)
     {
         // y delta between ball position and racket position
@@ -31,7 +31,7 @@ public class Ball : NetworkBehaviour
         if (col.transform.GetComponent<Player>())
         {
             // get hit factor
-            float y = HitFacgtor(transform.position, col.transform.position, col.collider.bounds.size.y);
+            float y = HitFactor(transform.position, col.transform.position, col.collider.bounds.size.y);
 
             // direction decided by which side was hit (left: +1, right: -1)
             float x = col.relativeVelocity.x > 0 ? 1 : -1;

@@ -47,7 +47,7 @@ public partial class CameraController : MonoBehaviour
 
     public Vector3 offset;                          //mode 0's offset from the target
     Vector3 tempPos;                                /*Temperory position to return back*/
-    Vector3 pridictedPos;                           /*Where the camera goes this frame, checked for collisions*/
+    Vector3 predictedPos;                           /*Where the camera goes this frame, checked for collisions*/
 
 
     // Use this for initialization
@@ -158,7 +158,7 @@ public partial class CameraController : MonoBehaviour
     RaycastHit GetCollision()	//do a raydcast and return the value
     {
         RaycastHit hit;
-        Physics.Raycast(new Ray(target.position, pridictedPos - target.position), out hit, (pridictedPos - target.position).magnitude, camCollision);  	//do a raycast from target to camera direction
+        Physics.Raycast(new Ray(target.position, predictedPos - target.position), out hit, (predictedPos - target.position).magnitude, camCollision);  	//do a raycast from target to camera direction
         return hit;
     }
 
@@ -194,7 +194,7 @@ public partial class CameraController : MonoBehaviour
         }
 
 
-        transform.position = pridictedPos;          //before changing the position of script in function call thats it, script is attached to this,
+        transform.position = predictedPos;          //before changing the position of script in function call thats it, script is attached to this,
         //do not wanna change its position
 
         transform.LookAt(target);		//make camera look at target
@@ -224,7 +224,7 @@ public partial class CameraController : MonoBehaviour
     void StuckAtPoint()		//this is the first mode, its not a nmumber thus separately done
     {
         Vector3 desiredPosition = target.position + offset;
-        pridictedPos = Vector3.Lerp(transform.position, desiredPosition, Time.smoothDeltaTime * lerp);      //lerping during shaking after explosion
+        predictedPos = Vector3.Lerp(transform.position, desiredPosition, Time.smoothDeltaTime * lerp);      //lerping during shaking after explosion
     }
 
     void SmoothFollow(int newCurrentPoint)      //other modes which are numeric thus easy to handle
@@ -262,7 +262,7 @@ public partial class CameraController : MonoBehaviour
         // Set the height of the camera
         newPos.y = currentHeight;
 
-        pridictedPos = newPos;	//initializing it for collision checks
+        predictedPos = newPos;	//initializing it for collision checks
     }
 
     public void ShakeItFrom(Vector3 expoPos)        //call it when explosion happens, shakes towards direction

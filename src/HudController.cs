@@ -76,8 +76,8 @@ public class HudController : MonoBehaviour {
         myCam = FindObjectOfType<CameraController>().transform;
         currentXP = PlayerPrefs.GetInt("XP", 0);
         level = (int)(Mathf.Sqrt(currentXP) * 0.1f);
-        GameObject bla = Instantiate(UIPlayer);
-        UISrc = bla.GetComponent<AudioSource>();
+        GameObject uiPlayer = Instantiate(UIPlayer);
+        UISrc = uiPlayer.GetComponent<AudioSource>();
         if (GameObject.FindWithTag("Music")) {
             musicSRC = GameObject.FindWithTag("Music").GetComponent<AudioSource>();
             musicSRC.volume = 0.5f;
@@ -113,12 +113,12 @@ public class HudController : MonoBehaviour {
         }
 
         float netNxtLevelXp = 100 * (level + 1) * (level + 1);
-        float netCurretLevelXp = 100 * (level) * (level);
+        float netCurrentLevelXp = 100 * (level) * (level);
 
         currentLevelText.text = "Level " + (level + 1).ToString() + " : ";
-        float curLvlXP = currentXP - netCurretLevelXp;
+        float curLvlXP = currentXP - netCurrentLevelXp;
 
-        float lvlXpReq = (netNxtLevelXp - netCurretLevelXp);
+        float lvlXpReq = (netNxtLevelXp - netCurrentLevelXp);
         float percentageForNextLevel = curLvlXP / lvlXpReq;
 
         levelBar.fillAmount = percentageForNextLevel;
@@ -126,8 +126,8 @@ public class HudController : MonoBehaviour {
 
     }
 
-    public void IncrementXP(int IncrementXP) {
-        currentXP += IncrementXP;
+    public void IncrementXP(int amount) {
+        currentXP += amount;
         UpdateLevelInfo();
     }
 
@@ -147,14 +147,14 @@ public class HudController : MonoBehaviour {
         if (gameEnded)
             return;
         if (hudOf) {
-            float percet = hudOf.GetHealth() / 100f;
-            if (percet != lastHealth) {
+            float percent = hudOf.GetHealth() / 100f;
+            if (percent != lastHealth) {
                 healthBlinker.Blink();
             }
-            lastHealth = percet;
+            lastHealth = percent;
 
-            health.fillAmount = percet;
-            health.color = Color.Lerp(Color.red, Color.green, percet);
+            health.fillAmount = percent;
+            health.color = Color.Lerp(Color.red, Color.green, percent);
 
             if (manIns) {
                 clock.fillAmount = manIns.GetTimeProgress();

@@ -140,7 +140,7 @@ public class MainMenu : MonoBehaviour
 		UIPlayer.PlayOneShot(it);
     }
 
-	void PlayeCarSound()
+	void PlayCarSound()
     {
 		carPlayer.Stop();
 
@@ -293,12 +293,12 @@ public class MainMenu : MonoBehaviour
 		}
         else
 		{
-			UpdateAttchmentDisplay(neonID);
+			UpdateAttachmentDisplay(neonID);
 
 			//PUT ON PROJECTOR
 			neonProjector.GetComponent<Projector>().material = upgrades[neonID].neonUpgrade;
 		}
-		UpdateAttchmentDisplay(skidmarkID);
+		UpdateAttachmentDisplay(skidmarkID);
 
 		//GENERATE LIST
 		GenerateUpgrades();
@@ -434,7 +434,7 @@ public class MainMenu : MonoBehaviour
 		if (currentCar >= carTypes.Length)
 			currentCar = 0;
 
-		PlayeCarSound();
+		PlayCarSound();
 
 		ShowCurrentCar(currentCar);
     }
@@ -581,7 +581,7 @@ public class MainMenu : MonoBehaviour
     }
 
 	//ATTACHMENT UPDATE
-	public void UpdateAttatchmentID( int id )
+	public void UpdateAttachmentID( int id )
     {
         switch (upgrades[id].upgradetype)
         {
@@ -604,10 +604,10 @@ public class MainMenu : MonoBehaviour
         }
 
 		//UPDATE DISPLAY
-		UpdateAttchmentDisplay(id);
+		UpdateAttachmentDisplay(id);
 	}
 
-	void UpdateAttchmentDisplay(int id)
+	void UpdateAttachmentDisplay(int id)
     {
 		switch (upgrades[id].upgradetype)
 		{

@@ -55,8 +55,8 @@ public class PlayerObjectNetwork : NetworkBehaviour
         man = FindObjectOfType<MatchManager>();
         myHud.amIaHost = man.AmIaHost();
         myHud.SetIsConnected(NetworkClient.active);
-        string name_l = PlayerPrefs.GetString("PlayerName", "Player" + Mathf.Round(Random.Range(0, 999)).ToString());
-        PlayerPrefs.SetString("PlayerName", name_l);
+        string playerName = PlayerPrefs.GetString("PlayerName", "Player" + Mathf.Round(Random.Range(0, 999)).ToString());
+        PlayerPrefs.SetString("PlayerName", playerName);
         spawnPoints = man.GetSpawnPoints();
         selectedSpawn = man.VacantSpawnSpot();
         carTypes = man.carTypes;
@@ -278,23 +278,23 @@ public class PlayerObjectNetwork : NetworkBehaviour
         CarControllerMobile car = ClientScene.FindLocalObject(passedCarID).GetComponent<CarControllerMobile>();
         car.SetRadars(man.radarView, man.radarTarget);
         car.HeaderState(false);
-        string name_l = PlayerPrefs.GetString("PlayerName", "Player" + Mathf.Round(Random.Range(0, 999)).ToString());
-        PlayerPrefs.SetString("PlayerName", name_l);
+        string playerName = PlayerPrefs.GetString("PlayerName", "Player" + Mathf.Round(Random.Range(0, 999)).ToString());
+        PlayerPrefs.SetString("PlayerName", playerName);
         car.playerObj = this;
-        car.CmdSetCarName(name_l);
+        car.CmdSetCarName(playerName);
         car.CmdNameChanged();
         if (man.AmIaHost())
         {
-            man.hostName = name_l;
+            man.hostName = playerName;
         }
         car.myTouchControls = myStick;
         myHud.hudOf = car;
         car.hud = myHud;//sends a reference up to the car controller
         cam.target = car.transform;
         car.transform.rotation = Quaternion.LookRotation(new Vector3(0, car.transform.position.y, 0) - car.transform.position);
-        Rigidbody tr = car.GetComponent<Rigidbody>();
-        tr.velocity = Vector3.zero;
-        tr.angularVelocity = Vector3.zero;
+        Rigidbody body = car.GetComponent<Rigidbody>();
+        body.velocity = Vector3.zero;
+        body.angularVelocity = Vector3.zero;
     }
     [Client]
     public void GameConcluded(bool hostDisconnected)
@@ -304,24 +304,24 @@ public class PlayerObjectNetwork : NetworkBehaviour
             StopCoroutine(leaderboardRoutine);
         }
         VisualLeaderboardUpdate();
-        int isPlayureHere = 0;
+        int myPosition = 0;
         for (int i = 0; i < tempBoard.Count; i++)
         {
             if (tempBoard[i].car)
             {
                 if (tempBoard[i].car.netId == myCar)
                 {
-                    isPlayureHere++;
+                    myPosition++;
                     break;
                 }
-                isPlayureHere++;
+                myPosition++;
             }
         }
 
-        if(isPlayureHere != 0)
+        if(myPosition != 0)
         {
             HudController tempHud = FindObjectOfType<HudController>();
-            tempHud.EndTheGame(isPlayureHere, hostDisconnected);
+            tempHud.EndTheGame(myPosition, hostDisconnected);
         }
         
 

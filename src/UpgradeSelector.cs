@@ -25,6 +25,6 @@ public class UpgradeSelector : MonoBehaviour
     public void Select()
     {
         if (!locked)
-            menu.UpdateAttatchmentID(id);
+            menu.UpdateAttachmentID(id);
     }
 }
