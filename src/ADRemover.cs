@@ -25,8 +25,6 @@ public class ADRemover : MonoBehaviour, IStoreListener
         UnityPurchasing.Initialize(this, builder);
     }
 
-    private static Action<bool> cr;
-
     public void RemoveADs(Product passedProduct)
     {
         if (passedProduct != null && passedProduct.hasReceipt)

@@ -72,12 +72,11 @@ public class HudController : MonoBehaviour {
     // Use this for initialization
     void Start() {
         adDisplayer = FindObjectOfType<ADDisplay>();
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         myCam = FindObjectOfType<CameraController>().transform;
         currentXP = PlayerPrefs.GetInt("XP", 0);
         level = (int)(Mathf.Sqrt(currentXP) * 0.1f);
-        GameObject uiPlayer = Instantiate(UIPlayer);
-        UISrc = uiPlayer.GetComponent<AudioSource>();
+        UISrc = Instantiate(UIPlayer).GetComponent<AudioSource>();
         if (GameObject.FindWithTag("Music")) {
             musicSRC = GameObject.FindWithTag("Music").GetComponent<AudioSource>();
             musicSRC.volume = 0.5f;

@@ -172,9 +172,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IPointerUpHandler, IPointer
 
     void Update() {
         if (ct == 2) {
-            float month = 1;
-
-            inputVectorAcc = new Vector2(Input.acceleration.x *3.5f* month, inputVectorAcc.y);
+            inputVectorAcc = new Vector2(Input.acceleration.x *3.5f, inputVectorAcc.y);
         }
     }
 

@@ -181,7 +181,7 @@ public class MainMenu : MonoBehaviour
 		//CREATE GOOGLE ANALYTICS OBJECT
 		if (FindObjectOfType<GameAnalyticsSDK.GameAnalytics>() == null)
         {
-			GameObject aso = Instantiate(GAPrefab) as GameObject;
+			GameObject aso = Instantiate(GAPrefab);
 
 			DontDestroyOnLoad(aso);
 
@@ -227,17 +227,17 @@ public class MainMenu : MonoBehaviour
 				}
 			}
 
-			GameObject MS = Instantiate(musicPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			Instantiate(musicPrefab, Vector3.zero, Quaternion.identity);
         }
         //INSTANTIATE FACEBOOK ENABLE
         if (!FindObjectOfType<FacebookEnabler>())
         {
-            GameObject FB = Instantiate(facebookEnablerPrefab) as GameObject;
+            Instantiate(facebookEnablerPrefab);
         }
 
 		if (!FindObjectOfType<ADDisplay>())
         {
-			GameObject UA = Instantiate(UnityAdsPrefab) as GameObject;
+			Instantiate(UnityAdsPrefab);
         }
 		aDDisplayer = FindObjectOfType<ADDisplay>();
 
@@ -275,7 +275,6 @@ public class MainMenu : MonoBehaviour
 
 		//NAME DISPLAY
 		string savedName = PlayerPrefs.GetString("PlayerName", "Player" + Mathf.Round(Random.Range(0, 999)).ToString());
-		string _nametoBeDisplayed = PlayerPrefs.GetString("PlayerName", savedName);
 		UpdateNameDisplay(savedName);
 
 
@@ -347,7 +346,7 @@ public class MainMenu : MonoBehaviour
         for (int i = 0; i < upgrades.Length; i++)
         {
 			//instantiate
-			GameObject tempG = Instantiate(upgradeSelectionPanel) as GameObject;
+			GameObject tempG = Instantiate(upgradeSelectionPanel);
 
 			//initialize panel
 			upgrades[i].panel = tempG.GetComponent<UpgradeSelector>();

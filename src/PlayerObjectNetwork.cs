@@ -320,8 +320,7 @@ public class PlayerObjectNetwork : NetworkBehaviour
 
         if(myPosition != 0)
         {
-            HudController tempHud = FindObjectOfType<HudController>();
-            tempHud.EndTheGame(myPosition, hostDisconnected);
+            FindObjectOfType<HudController>().EndTheGame(myPosition, hostDisconnected);
         }
         
 
