@@ -7,7 +7,7 @@ using Xunit;
 public class AdTests : GameTest
 {
     [Fact]
-    public void A1_BannerShowsOnceLoadedAnInterstitialPrecedesALaterGameAndTheRewardedAdPauses()
+    public void BannerShowsOnceLoadedAnInterstitialPrecedesALaterGameAndTheRewardedAdPauses()
     {
         MainMenu menu = Menu();
         Assert.DoesNotContain("banner shown", Log);
@@ -62,7 +62,7 @@ public class AdTests : GameTest
     }
 
     [Fact]
-    public void A2_TheUnpaidStoreKeepsAdsOnAndAPaidReceiptStopsThem()
+    public void TheUnpaidStoreKeepsAdsOnAndAPaidReceiptStopsThem()
     {
         Menu();
         Assert.Equal(0, PlayerPrefs.GetInt("ADsRemoved", -1));

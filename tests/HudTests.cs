@@ -19,7 +19,7 @@ public class HudTests : GameTest
     static string[] Notices() => Object.FindObjectsOfType<Notifier>().Select(n => n.label.text).ToArray();
 
     [Fact]
-    public void G4_AClientIsToldWhoHostsTheGame()
+    public void AClientIsToldWhoHostsTheGame()
     {
         GameScene();
         Find<MatchManager>().hostName = "Hoster";
@@ -28,7 +28,7 @@ public class HudTests : GameTest
     }
 
     [Fact]
-    public void G5_KillsWithinTheWindowMakeCombosAndMultiplyXP()
+    public void KillsWithinTheWindowMakeCombosAndMultiplyXP()
     {
         Play(6);
         HudController hud = Find<HudController>();
@@ -133,7 +133,7 @@ public class HudTests : GameTest
     }
 
     [Fact]
-    public void G10_ComboLabelShakesAroundItsRestBlinkerPulsesRowAndFpsLabel()
+    public void ComboLabelShakesAroundItsRestBlinkerPulsesRowAndFpsLabel()
     {
         HudController hud = GameScene();
         XPComboDisplay xp = hud.xpDisplay;

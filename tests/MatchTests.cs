@@ -27,7 +27,7 @@ public class MatchTests : GameTest
         .Select(t => string.Join(" ", t.pos.text, t.name.text, t.kills.text, t.deaths.text)).ToArray();
 
     [Fact]
-    public void G1_ThePlayersCarSpawnsWithItsChoicesAndBotsJoinTheLeaderboard()
+    public void ThePlayersCarSpawnsWithItsChoicesAndBotsJoinTheLeaderboard()
     {
         PlayerPrefs.SetInt("XP", 400);
         PlayerPrefs.SetInt("CarType", 1);
@@ -51,7 +51,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void G2_RowsGoByKillsThenFewerDeathsThenJoinOrderWithTheOwnRowHighlighted()
+    public void RowsGoByKillsThenFewerDeathsThenJoinOrderWithTheOwnRowHighlighted()
     {
         PlayerPrefs.SetString("PlayerName", "Alice");
         MatchManager man = Play(6);
@@ -84,7 +84,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void G3_TheClockRunsOutResultsShowAndTheNextMatchStartsByItself()
+    public void TheClockRunsOutResultsShowAndTheNextMatchStartsByItself()
     {
         MatchManager man = Play(6);
         Score(man, 1, 4, 0);
@@ -140,7 +140,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void G6_TheSteerWheelDrivesTheCar()
+    public void TheSteerWheelDrivesTheCar()
     {
         Play(6);
         CarControllerMobile car = PlayerCar();
@@ -157,7 +157,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void G7_ActivatingAWeaponArmsTheCarAndShowsItsIconOnlyWithAuthority()
+    public void ActivatingAWeaponArmsTheCarAndShowsItsIconOnlyWithAuthority()
     {
         Play(6);
         WeaponManager weapons = PlayerCar().GetComponent<WeaponManager>();
@@ -177,7 +177,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void G8_TheCameraFollowsBehindTheCarAndModesCycleThroughTheFixedOffset()
+    public void TheCameraFollowsBehindTheCarAndModesCycleThroughTheFixedOffset()
     {
         Play(6);
         CameraController cam = Find<CameraController>();
@@ -220,7 +220,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void G9_BotsTurnTowardTheirTargetAndPickANewOneOnArrival()
+    public void BotsTurnTowardTheirTargetAndPickANewOneOnArrival()
     {
         MatchManager man = Play(6);
         CarControllerMobile bot = Bots()[0];

@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 public class MenuTests : GameTest
 {
     [Fact]
-    public void M1_StartShowsTheSavedChoicesAndCreatesServicesOnce()
+    public void StartShowsTheSavedChoicesAndCreatesServicesOnce()
     {
         PlayerPrefs.SetInt("XP", 2500);
         PlayerPrefs.SetInt("CarType", 1);
@@ -48,7 +48,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M2_DragOrbitsTheCameraThenItTurnsOnTheSameWayWithPitchClamped()
+    public void DragOrbitsTheCameraThenItTurnsOnTheSameWayWithPitchClamped()
     {
         MainMenu menu = Menu();
         float start = menu.camBed.eulerAngles.y;
@@ -67,7 +67,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M3_ScrollingWrapsAndOnlyUnlockedCarsAreSaved()
+    public void ScrollingWrapsAndOnlyUnlockedCarsAreSaved()
     {
         PlayerPrefs.SetInt("XP", 400);
         MainMenu menu = Menu();
@@ -88,7 +88,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M4_LevelAndProgressComeFromSavedXP()
+    public void LevelAndProgressComeFromSavedXP()
     {
         PlayerPrefs.SetInt("XP", 150);
         MainMenu menu = Menu();
@@ -97,7 +97,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M5_ControlTypeIsSavedWithItsHintAndUnknownTypesChangeNothing()
+    public void ControlTypeIsSavedWithItsHintAndUnknownTypesChangeNothing()
     {
         MainMenu menu = Menu();
         menu.ChangeControlType(2);
@@ -109,7 +109,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M6_CustomBotCountStaysWithinItsLimits()
+    public void CustomBotCountStaysWithinItsLimits()
     {
         MainMenu menu = Menu();
         menu.IncrementBots(100);
@@ -121,7 +121,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M7_VolumeIsSavedAndApplied()
+    public void VolumeIsSavedAndApplied()
     {
         Menu();
         Do("slide Volume 0.3");
@@ -131,7 +131,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M8_NameIsSavedAndShownButAnEmptyFieldIsIgnored()
+    public void NameIsSavedAndShownButAnEmptyFieldIsIgnored()
     {
         Menu();
         Do("type NameField Bob");
@@ -143,7 +143,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M9_UnlockedUpgradesAreSelectedLockedOnesAreNot()
+    public void UnlockedUpgradesAreSelectedLockedOnesAreNot()
     {
         MainMenu menu = Menu();
         Do("UpgradeSelector#3.Select");
@@ -160,7 +160,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M10_AgreementSavesConsentAndLaterAdRequestsAreNonPersonalised()
+    public void AgreementSavesConsentAndLaterAdRequestsAreNonPersonalised()
     {
         MainMenu menu = Menu();
         Do("toggle AdToggle false");
@@ -177,7 +177,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M11_PlayShowsLoadingCanBeCancelledAndCustomPlayUsesTheChosenBots()
+    public void PlayShowsLoadingCanBeCancelledAndCustomPlayUsesTheChosenBots()
     {
         MainMenu menu = Menu();
         menu.BeforePlayInterstital(false);
@@ -198,7 +198,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M12_ExitQuitsAndUISoundPlaysTheClip()
+    public void ExitQuitsAndUISoundPlaysTheClip()
     {
         MainMenu menu = Menu();
         bool quit = false;

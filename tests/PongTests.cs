@@ -6,7 +6,7 @@ using Object = UnityEngine.Object;
 public class PongTests : GameTest
 {
     [Fact]
-    public void P1_BallStartsRightAndBouncesOffTheRacketThatOnlyItsPlayerMoves()
+    public void BallStartsRightAndBouncesOffTheRacketThatOnlyItsPlayerMoves()
     {
         Scenes.BootPong();
         Rigidbody2D ball = GameObject.Find("Ball").GetComponent<Rigidbody2D>();
